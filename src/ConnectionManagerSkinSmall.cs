@@ -164,7 +164,7 @@ namespace MeldaRel.SharedPhidgets
 			// timer ticks every 60000 ms, so at most one attempt a minute.
 			if(autoReconnect && !manualDisconnect) {
 				if(this.buttonToggleConnection.Text=="Connect") {
-					if(this.sharedDictionary.Status==ConnectionStatus.CLOSED) {
+					if(this.sharedDictionary.Status==ConnectionStatus.Closed) {
 						// Stays disabled until the Opened or Closed handler re-enables it.
 						this.buttonToggleConnection.Enabled=false;
 						this.sharedDictionaryConnection.setSharedDictionaryAddress(this.serverAddress);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using MeldaRel.Networking;
 
 namespace MeldaRel.SharedPhidgets
@@ -13,9 +14,11 @@ namespace MeldaRel.SharedPhidgets
 		private DigitalOutputCollection outputs;
 		private AnalogSensorCollection sensors;
             
-        private int[] sensorMaximum = new int[32];
+        private int[] sensorMaximum = Enumerable.Repeat(1000, 32).ToArray();
         private int[] sensorMinimum = new int[32];
-        private int[] sensorSensitivity = new int[32];
+        private int[] sensorSensitivity = Enumerable.Repeat(60, 32).ToArray();
+        // The value last raised in SensorChange for each sensor, null until one is raised.
+        private int?[] sensorLastChange = new int?[32];
 		private System.ComponentModel.Container components = null;
 
         #region Constructors
@@ -234,29 +237,41 @@ namespace MeldaRel.SharedPhidgets
         }
 
         internal int getSensorValue(int index) {
-            int retVal = getSharedDictionaryIntEntry("sensor/" + index);
+            int retVal = normalizeSensorValue(index, getSharedDictionaryIntEntry("sensor/" + index));
             return retVal;
         }
 
+        /// <summary>
+        /// Scales a reading so that the sensor's normalize minimum gives 0 and its maximum 1000,
+        /// held within 0..1000.
+        /// </summary>
+        private int normalizeSensorValue(int index, int reading) {
+            int value = (reading - sensorMinimum[index]) * 1000 / (sensorMaximum[index] - sensorMinimum[index]);
+            return Math.Max(0, Math.Min(1000, value));
+        }
+
         internal int getSensorNormalizeMinimum(int index) {
-            return 0;
+            return sensorMinimum[index];
         }
 
         internal int getSensorNormalizeMaximum(int index) {
-            return 1000;
+            return sensorMaximum[index];
         }
 
         internal int getSensorChangeTrigger(int index) {
-            return 60;
+            return sensorSensitivity[index];
         }
 
         internal void setSensorNormalizeMinimum(int index, int val) {
+            sensorMinimum[index] = val;
         }
 
         internal void setSensorNormalizeMaximum(int index, int val) {
+            sensorMaximum[index] = val;
         }
 
         internal void setSensorChangeTrigger(int index, int val) {
+            sensorSensitivity[index] = val;
         }
 
         internal int getNumberOfOutputs() {
@@ -296,7 +311,7 @@ namespace MeldaRel.SharedPhidgets
 			string componentAttribute = arr.GetValue(4).ToString();
             // A removed "attached" entry detaches without checking the kit name. Every other
             // removal is ignored.
-            if (e.Reason == SubscriptionNotification.ValueRemove) {
+            if (e.Reason == SubscriptionNotification.Remove) {
                 if (componentAttribute == "attached") {
                     OnDetach(new EventArgs());
                 }                
@@ -331,7 +346,13 @@ namespace MeldaRel.SharedPhidgets
                 else if (componentAttribute == "sensor") {
                     IndexSensorChangeEventArgs isce = new IndexSensorChangeEventArgs();
                     isce.Index = int.Parse(arr.GetValue(5).ToString());
-                    isce.Value = (int)e.Value;
+                    isce.Value = normalizeSensorValue(isce.Index, (int)e.Value);
+                    // Raised only once the value has moved by the change trigger since the last
+                    // one raised for this sensor.
+                    int? last = sensorLastChange[isce.Index];
+                    if (last.HasValue && Math.Abs(isce.Value - last.Value) < sensorSensitivity[isce.Index])
+                        return;
+                    sensorLastChange[isce.Index] = isce.Value;
                     OnSensorChange(isce);
                 }
             }

@@ -36,6 +36,8 @@ namespace MeldaRel.SharedPhidgets
 			// subscribe to sharedDictionaryConnection events	
 			sharedDictionary.Opened += new EventHandler(sharedDictionary_Opened);
 			sharedDictionary.Closed += new EventHandler(sharedDictionary_Closed);
+			if (sharedDictionary.Status == ConnectionStatus.Connected)
+				sharedDictionary_Opened(this, EventArgs.Empty);
 		}
 		
 		#endregion
@@ -208,6 +210,7 @@ namespace MeldaRel.SharedPhidgets
 			subscription.Notified += new SubscriptionEventHandler(subscription_Notified);
 
 			subscription.EndInit(); // note this might take a while
+			initPhidgetManager();
 		}
 
 		private void sharedDictionary_Closed(Object sender, EventArgs e) 
@@ -264,7 +267,7 @@ namespace MeldaRel.SharedPhidgets
 			int serialNumber = int.Parse(serialString);
 
 			// A removed key counts as a detach without any value to check.
-			if(e.Reason == SubscriptionNotification.Removed)
+			if(e.Reason == SubscriptionNotification.Remove)
 			{
 				// Only the "attached" key of a device changes the collection; other keys under the
 				// same device are ignored.

@@ -70,14 +70,14 @@ namespace MeldaRel.SharedPhidgets
             this.ik_DetachHandler = new EventHandler(ik_Detach);
             this.ik_SensorChangeHandler = new IndexSensorChangeEventHandler(ik_SensorChange);
             graphPane = graphControlPanel.GraphPane;
-            graphPane.Title = "Sensor Graph\n(Shared Phidgets)";
-            graphPane.XAxis.Title = "Time";
-            graphPane.YAxis.Title = "Sensor Values";
-            graphPane.XAxis.IsShowGrid = true;
-            graphPane.YAxis.IsShowGrid = true;
-            graphPane.YAxis.Max = 1200;
-            graphPane.YAxis.Min = 0;
-            graphPane.AxisFill = new Fill(System.Drawing.Color.White,System.Drawing.Color.LightGray, 45.0f);
+            graphPane.Title.Text = "Sensor Graph\n(Shared Phidgets)";
+            graphPane.XAxis.Title.Text = "Time";
+            graphPane.YAxis.Title.Text = "Sensor Values";
+            graphPane.XAxis.MajorGrid.IsVisible = true;
+            graphPane.YAxis.MajorGrid.IsVisible = true;
+            graphPane.YAxis.Scale.Max = 1200;
+            graphPane.YAxis.Scale.Min = 0;
+            graphPane.Chart.Fill = new Fill(System.Drawing.Color.White,System.Drawing.Color.LightGray, 45.0f);
             valueListA = new PointPairList();
             valueListB = new PointPairList();
             valueRangeListA = new PointPairList();
@@ -121,7 +121,6 @@ namespace MeldaRel.SharedPhidgets
             this.graphControlPanel.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
                         | System.Windows.Forms.AnchorStyles.Left)
                         | System.Windows.Forms.AnchorStyles.Right));
-            this.graphControlPanel.CultureInfo = new System.Globalization.CultureInfo("en-US");
             this.graphControlPanel.IsAutoScrollRange = false;
             this.graphControlPanel.IsEnableHPan = true;
             this.graphControlPanel.IsEnableVPan = true;
@@ -300,8 +299,8 @@ namespace MeldaRel.SharedPhidgets
                 lineItem.Symbol.Fill = new Fill(System.Drawing.Color.DarkGreen);
                 ErrorBarItem errorBarItem = graphPane.AddErrorBar("Sensor " + SensorNumberA + " Range",
                     valueRangeListA, System.Drawing.Color.YellowGreen);
-                errorBarItem.ErrorBar.PenWidth = 3.0f;
-                errorBarItem.ErrorBar.Symbol.IsVisible = false;
+                errorBarItem.Bar.PenWidth = 3.0f;
+                errorBarItem.Bar.Symbol.IsVisible = false;
             }
             clearSensorEntries = true;
         }

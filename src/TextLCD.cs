@@ -175,8 +175,6 @@ namespace MeldaRel.SharedPhidgets
         /// the shared dictionary</param>
         internal override void subscription_Notified(object sender, SubscriptionEventArgs e)
         {
-            if (e.Reason == SubscriptionNotification.Remove)
-                return;
             // decompose the path into various components
             Array elements = Util.getPathElements(e.Path);
             // Paths need at least five elements: index 2 is the device, 3 the device id, 4 the
@@ -187,9 +185,9 @@ namespace MeldaRel.SharedPhidgets
             string deviceId = elements.GetValue(3).ToString();
             string valueName = elements.GetValue(4).ToString();
 
-            // On a Change notification, only the attached entry matters, and it always leads to
+            // On a Remove notification, only the attached entry matters, and it always leads to
             // OnDetach whatever the device.
-            if (e.Reason == SubscriptionNotification.Change)
+            if (e.Reason == SubscriptionNotification.Remove)
             {
                 // see if it affects us...
                 if (valueName == "attached")

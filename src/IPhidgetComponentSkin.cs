@@ -1,0 +1,10 @@
+namespace MeldaRel.SharedPhidgets
+{
+	/// <summary>
+	/// A control that shows a PhidgetComponent.
+	/// </summary>
+	public interface IPhidgetComponentSkin
+	{
+		PhidgetComponent PhidgetComponent { get; set; }
+	}
+}
