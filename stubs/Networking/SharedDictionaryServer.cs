@@ -26,6 +26,8 @@ namespace MeldaRel.Networking
 		public SharedDictionaryServer(int port)
 		{
 			listener = new TcpListener(IPAddress.Loopback, port);
+			// A server started again on the port of one just stopped can take it at once.
+			listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 			listener.Start();
 			Thread thread = new Thread(Accept);
 			thread.IsBackground = true;

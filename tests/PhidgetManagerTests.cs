@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace MeldaRel.SharedPhidgets.Tests
+{
+	public class PhidgetManagerTests : ServerTest
+	{
+		private readonly List<string> events = new List<string>();
+
+		private PhidgetManager NewManager()
+		{
+			PhidgetManager manager = new PhidgetManager();
+			container.Add(manager);
+			manager.Attach += delegate(object sender, PhidgetManagerEventArgs e) { lock (events) events.Add("attach " + e.PhidgetDevice.Name + " " + e.PhidgetDevice.SerialNumber); };
+			manager.Detach += delegate(object sender, PhidgetManagerEventArgs e) { lock (events) events.Add("detach " + e.PhidgetDevice.Name + " " + e.PhidgetDevice.SerialNumber); };
+			return manager;
+		}
+
+		private bool Saw(string e)
+		{
+			lock (events)
+				return events.Contains(e);
+		}
+
+		private static string[] Serials(PhidgetManager manager)
+		{
+			return manager.Devices.Cast<PhidgetDevice>().Select(d => d.Name + " " + d.SerialNumber).ToArray();
+		}
+
+		[Fact]
+		public void APublishedDeviceAttachesAndDetachesWhenAttachedGoesFalseOrIsRemoved()
+		{
+			Connect();
+			PhidgetManager manager = NewManager();
+			server.Set(KIT + "version", 1.5f);
+			server.Set(KIT + "attached", true);
+			WaitFor(() => Saw("attach phidgetinterfacekit 12345"), "the attach");
+			PhidgetDevice device = manager.Devices.Cast<PhidgetDevice>().Single();
+			Assert.True(device.Attached);
+			Assert.Equal(1.5f, device.Version);
+
+			server.Set(KIT + "attached", false);
+			WaitFor(() => Saw("detach phidgetinterfacekit 12345"), "the detach");
+			Assert.Empty(Serials(manager));
+
+			server.Set(READER + "attached", true);
+			WaitFor(() => Saw("attach phidgetrfid 23456"), "the reader");
+			server.Remove(READER + "attached");
+			WaitFor(() => Saw("detach phidgetrfid 23456"), "the removal");
+			Assert.Empty(Serials(manager));
+		}
+
+		[Fact]
+		public void DevicesPublishedBeforeTheManagerAreTrackedAndClosingDetachesThem()
+		{
+			server.Set(KIT + "attached", true);
+			server.Set(LCD + "attached", true);
+			Connect();
+			PhidgetManager manager = NewManager();
+			Assert.Equal(new[] { "phidgetinterfacekit 12345", "phidgettextlcd 34567" }, Serials(manager).OrderBy(s => s).ToArray());
+
+			connectionManager.closeConnection();
+			WaitFor(() => Saw("detach phidgettextlcd 34567"), "the detach on close");
+			Assert.True(Saw("detach phidgetinterfacekit 12345"));
+			Assert.Empty(Serials(manager));
+		}
+
+		[Fact]
+		public void TheSkinShowsOneRowForEachDeviceAndUpdatesItOnAttachAndDetach()
+		{
+			server.Set(KIT + "location", "Lab bench");
+			server.Set(KIT + "attached", true);
+			Connect();
+			PhidgetManagerSkin skin = Show(new PhidgetManagerSkin());
+			FadingListView list = skin.getListView();
+			Assert.Equal(1, list.Items.Count);
+			Assert.Equal(new[] { "phidgetinterfacekit", "12345", "True", "0", "Lab bench", "", "" },
+				list.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray());
+			Assert.Equal(1, list.Items[0].ImageIndex);
+			Assert.Equal(Color.Green, list.Items[0].BackColor);
+
+			server.Set(KIT + "attached", false);
+			WaitFor(() => list.Items[0].SubItems[2].Text == "False", "the detach");
+			Assert.Equal(0, list.Items[0].ImageIndex);
+			Assert.Equal(Color.Red, list.Items[0].BackColor);
+
+			server.Set(KIT + "attached", true);
+			WaitFor(() => list.Items[0].SubItems[2].Text == "True", "the attach");
+			Assert.Equal(1, list.Items.Count);
+			Assert.Equal(1, list.Items[0].ImageIndex);
+		}
+
+		[Fact]
+		public void AHighlightedRowFadesBackToTheListColour()
+		{
+			Connect();
+			PhidgetManagerSkin skin = Show(new PhidgetManagerSkin());
+			FadingListView list = skin.getListView();
+			list.FadingTime = 1;
+			server.Set(KIT + "attached", true);
+			WaitFor(() => list.Items.Count == 1, "the row");
+			Assert.Equal(Color.Green, list.Items[0].BackColor);
+			WaitFor(() => list.Items[0].BackColor != Color.Green, "the fade to start");
+			Assert.NotEqual(list.BackColor, list.Items[0].BackColor);
+			WaitFor(() => list.Items[0].BackColor == list.BackColor, "the fade to end");
+		}
+
+		[Fact]
+		public void AColumnSortsByNumberAndASecondClickReverses()
+		{
+			server.Set("/sharedphidgets/phidgetrfid/9/attached", true);
+			server.Set("/sharedphidgets/phidgetrfid/10/attached", true);
+			server.Set("/sharedphidgets/phidgetrfid/100/attached", true);
+			Connect();
+			PhidgetManagerSkin skin = Show(new PhidgetManagerSkin());
+			FadingListView list = skin.getListView();
+			Func<string[]> serials = () => list.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray();
+
+			Call(list, typeof(ListView), "OnColumnClick", new ColumnClickEventArgs(1));
+			Assert.Equal(new[] { "9", "10", "100" }, serials());
+			Call(list, typeof(ListView), "OnColumnClick", new ColumnClickEventArgs(1));
+			Assert.Equal(new[] { "100", "10", "9" }, serials());
+		}
+	}
+}
