@@ -203,7 +203,7 @@ namespace MeldaRel.Networking
 				}
 				catch (Exception ex)
 				{
-					Console.Error.WriteLine("SharedDictionary handler failed: " + ex);
+					Console.Error.WriteLine("SharedDictionary: a handler failed: " + ex.Message);
 				}
 			}
 		}

@@ -78,7 +78,7 @@ namespace MeldaRel.Networking
 				}
 				catch (Exception ex)
 				{
-					Console.Error.WriteLine("Subscription handler failed: " + ex);
+					Console.Error.WriteLine("Subscription: a handler failed: " + ex.Message);
 				}
 			}
 		}
