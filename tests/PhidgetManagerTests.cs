@@ -81,12 +81,13 @@ namespace MeldaRel.SharedPhidgets.Tests
 			Assert.Equal(new[] { "phidgetinterfacekit", "12345", "True", "0", "Lab bench", "", "" },
 				list.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray());
 			Assert.Equal(1, list.Items[0].ImageIndex);
-			Assert.Equal(Color.Green, list.Items[0].BackColor);
+			// Highlighted in green, which fades towards the list's colour.
+			Assert.True(list.Items[0].BackColor.G > list.Items[0].BackColor.R);
 
 			server.Set(KIT + "attached", false);
-			WaitFor(() => list.Items[0].SubItems[2].Text == "False", "the detach");
+			WaitFor(() => list.Items[0].BackColor.R > list.Items[0].BackColor.G, "the red highlight");
 			Assert.Equal(0, list.Items[0].ImageIndex);
-			Assert.Equal(Color.Red, list.Items[0].BackColor);
+			Assert.Equal("False", list.Items[0].SubItems[2].Text);
 
 			server.Set(KIT + "attached", true);
 			WaitFor(() => list.Items[0].SubItems[2].Text == "True", "the attach");
