@@ -134,8 +134,7 @@ namespace MeldaRel.Networking
 				connection.Connect(uri.Host, uri.Port);
 				BinaryReader reader = new BinaryReader(connection.GetStream());
 				Dictionary<string, object> received = new Dictionary<string, object>();
-				byte op;
-				while ((op = reader.ReadByte()) != Wire.DUMPED)
+				while (reader.ReadByte() != Wire.DUMPED)
 				{
 					reader.ReadString();
 					received[reader.ReadString()] = Wire.ReadValue(reader);
