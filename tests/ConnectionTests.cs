@@ -95,6 +95,15 @@ namespace MeldaRel.SharedPhidgets.Tests
 			WaitFor(() => button.Text == "Connect", "the skin to show the close");
 			Assert.Equal(ConnectionStatus.Closed, dictionary.Status);
 			Assert.Equal(Constants.COLOR_RED, status.BackColor);
+
+			// An empty address gives the button back, so that the right one can be given next.
+			AnswerDialog("", false);
+			button.PerformClick();
+			WaitFor(() => button.Enabled, "the button to be enabled again");
+			Assert.Equal("Connect", button.Text);
+			AnswerDialog(server.Url, false);
+			button.PerformClick();
+			WaitFor(() => button.Text == "Disconnect", "the connection after the empty address");
 		}
 
 		[Fact]

@@ -61,6 +61,9 @@ namespace MeldaRel.Networking
 		{
 			lock (sync)
 			{
+				// Closed once more, so that a caller waiting for Closed hears it.
+				if (status == ConnectionStatus.Closed)
+					ThreadPool.QueueUserWorkItem(delegate { Raise(Closed); });
 				if (status != ConnectionStatus.Connecting && status != ConnectionStatus.Connected)
 					return;
 				status = ConnectionStatus.Closing;
