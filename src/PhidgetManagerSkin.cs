@@ -331,7 +331,7 @@ namespace MeldaRel.SharedPhidgets
             // the table.
             if(!found)
             {
-                 lvi = new ListViewItem(deviceType, 1); // list index == 1 
+                 lvi = new ListViewItem(deviceType, 0); // list index == 0 
                 lvi.SubItems.Add (""+serialNumber) ;
                 lvi.SubItems.Add (""+attached);
                 lvi.SubItems.Add (""+version);

@@ -74,25 +74,31 @@ namespace MeldaRel.SharedPhidgets.Tests
 		{
 			server.Set(KIT + "location", "Lab bench");
 			server.Set(KIT + "attached", true);
-			Connect();
+			server.Set(READER + "attached", false);
 			PhidgetManagerSkin skin = Show(new PhidgetManagerSkin());
 			FadingListView list = skin.getListView();
-			Assert.Equal(1, list.Items.Count);
+			Connect();
+			WaitFor(() => list.Items.Count == 2, "a row for each device");
+			Func<string, ListViewItem> row = type => list.Items.Cast<ListViewItem>().Single(i => i.Text == type);
+			// A device first seen detached gets the red icon.
+			Assert.Equal("False", row("phidgetrfid").SubItems[2].Text);
+			Assert.Equal(0, row("phidgetrfid").ImageIndex);
+			ListViewItem kit = row("phidgetinterfacekit");
 			Assert.Equal(new[] { "phidgetinterfacekit", "12345", "True", "0", "Lab bench", "", "" },
-				list.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray());
-			Assert.Equal(1, list.Items[0].ImageIndex);
+				kit.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray());
+			Assert.Equal(1, kit.ImageIndex);
 			// Highlighted in green, which fades towards the list's colour.
-			Assert.True(list.Items[0].BackColor.G > list.Items[0].BackColor.R);
+			Assert.True(kit.BackColor.G > kit.BackColor.R);
 
 			server.Set(KIT + "attached", false);
-			WaitFor(() => list.Items[0].BackColor.R > list.Items[0].BackColor.G, "the red highlight");
-			Assert.Equal(0, list.Items[0].ImageIndex);
-			Assert.Equal("False", list.Items[0].SubItems[2].Text);
+			WaitFor(() => kit.BackColor.R > kit.BackColor.G, "the red highlight");
+			Assert.Equal(0, kit.ImageIndex);
+			Assert.Equal("False", kit.SubItems[2].Text);
 
 			server.Set(KIT + "attached", true);
-			WaitFor(() => list.Items[0].SubItems[2].Text == "True", "the attach");
-			Assert.Equal(1, list.Items.Count);
-			Assert.Equal(1, list.Items[0].ImageIndex);
+			WaitFor(() => kit.SubItems[2].Text == "True", "the attach");
+			Assert.Equal(2, list.Items.Count);
+			Assert.Equal(1, kit.ImageIndex);
 		}
 
 		[Fact]
