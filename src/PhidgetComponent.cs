@@ -7,7 +7,7 @@ namespace MeldaRel.SharedPhidgets
 	/// <summary>
 	/// Base of the components that show one device of the shared dictionary. It subscribes to every
 	/// entry below Constants.SHAREDDICTIONARY_ROOT while the dictionary is open, and hands each
-	/// notification to subscription_Notified.
+	/// notification to subscription_Notified; once attached, only those of its own device.
 	/// </summary>
 	public abstract class PhidgetComponent : System.ComponentModel.Component
 	{
@@ -131,10 +131,13 @@ namespace MeldaRel.SharedPhidgets
 
 		/// <summary>
 		/// While detached, the device is taken from the path of each notification, so that the
-		/// attach that follows reads and writes that device's entries.
+		/// attach that follows reads and writes that device's entries. While attached, only the
+		/// notifications below this device's path are handed on, so other devices leave it be.
 		/// </summary>
 		private void subscription_Dispatch(object sender, SubscriptionEventArgs e)
 		{
+			if (attached && !e.Path.StartsWith(phidgetDevice.getPath("")))
+				return;
 			if (!attached)
 			{
 				string[] elements = Util.getPathElements(e.Path);

@@ -99,6 +99,24 @@ namespace MeldaRel.SharedPhidgets.Tests
 		}
 
 		[Fact]
+		public void AnAttachedKitFollowsOnlyItsOwnDevice()
+		{
+			PublishLCD(true);
+			PublishKit(true);
+			Connect();
+			InterfaceKit ik = NewKit();
+			const string OTHER = "/sharedphidgets/phidgetinterfacekit/11111/";
+			server.Remove(LCD + "attached");
+			server.Set(OTHER + "attached", true);
+			server.Set(OTHER + "attached", false);
+			server.Set(KIT + "input/1", true);
+			WaitFor(() => Saw("input 1 True"), "the kit's own change");
+			Assert.True(ik.Attached);
+			Assert.Equal(12345, ik.PhidgetDevice.SerialNumber);
+			Assert.Equal(new[] { "input 1 True" }, Events());
+		}
+
+		[Fact]
 		public void SensorValuesAreNormalizedAndRaisedOnlyPastTheChangeTrigger()
 		{
 			PublishKit(true);
