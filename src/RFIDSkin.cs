@@ -326,13 +326,12 @@ namespace MeldaRel.SharedPhidgets
 		{
 			get
 			{
-				// The setter ignores its value; a component can only be assigned through the RFID
-				// property.
 				return rfid;
 			}
 			set
 			{
-				// Do nothing.
+				// A component that is not an RFID becomes null here, which clears the panel.
+				this.RFID = value as RFID;
 			}
 		}
 

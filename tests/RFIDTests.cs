@@ -83,6 +83,28 @@ namespace MeldaRel.SharedPhidgets.Tests
 		}
 
 		[Fact]
+		public void TheSkinOfEachComponentsSkinTypeShowsTheComponentItIsHanded()
+		{
+			PublishKit(false);
+			PublishReader(false);
+			PublishLCD(false);
+			Connect();
+			var skins = new Dictionary<string, Control>();
+			foreach (PhidgetComponent component in new PhidgetComponent[] { new InterfaceKit(container), NewReader(), new TextLCD(container) })
+			{
+				Control skin = Show((Control)Activator.CreateInstance(component.GetSkinType()));
+				((IPhidgetComponentSkin)skin).PhidgetComponent = component;
+				skins[component.GetType().Name] = skin;
+			}
+			server.Set(KIT + "attached", true);
+			server.Set(READER + "attached", true);
+			server.Set(LCD + "attached", true);
+			WaitFor(() => Field<GroupBox>(skins["InterfaceKit"], "InterfaceKitGroupBox").Text.EndsWith("12345"), "the kit's skin");
+			WaitFor(() => Field<GroupBox>(skins["RFID"], "rfidGroupBox").Text.EndsWith("23456"), "the reader's skin");
+			WaitFor(() => Field<GroupBox>(skins["TextLCD"], "textLCDGroupBox").Text.EndsWith("34567"), "the LCD's skin");
+		}
+
+		[Fact]
 		public void TheSkinShowsTagsWithTheirCountAndWritesOutputs()
 		{
 			PublishReader(true);
