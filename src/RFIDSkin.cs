@@ -330,7 +330,7 @@ namespace MeldaRel.SharedPhidgets
 			}
 			set
 			{
-				// A component that is not an RFID becomes null here, which clears the panel.
+				// A component that is not an RFID becomes null here, which only unhooks the old one.
 				this.RFID = value as RFID;
 			}
 		}
