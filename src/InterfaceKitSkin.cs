@@ -498,10 +498,10 @@ namespace MeldaRel.SharedPhidgets
 				sensorMinTrackBars[i].Left = lbl_Min.Left;
 				sensorMinTrackBars[i].Anchor = AnchorStyles.Top | AnchorStyles.Right;
 				sensorMinTrackBars[i].Width = lbl_Min.Width;
-				sensorMinTrackBars[i].Value = ik.Sensors[i].NormalizeMinimum;
 				sensorMinTrackBars[i].Scroll += sensorMinTrackBars_ScrollHandler;
 				sensorMaxTrackBars[i].Minimum = sensorMinTrackBars[i].Minimum = 0;
 				sensorMaxTrackBars[i].Maximum = sensorMinTrackBars[i].Maximum = 1000;
+				sensorMinTrackBars[i].Value = ik.Sensors[i].NormalizeMinimum;
 				sensorMaxTrackBars[i].Value = ik.Sensors[i].NormalizeMaximum;
 				sensorMaxTrackBars[i].TickFrequency = sensorMinTrackBars[i].TickFrequency = 250;
 				sensorMaxTrackBars[i].Scroll += sensorMaxTrackBars_ScrollHandler;

@@ -180,6 +180,10 @@ namespace MeldaRel.SharedPhidgets.Tests
 
 			server.Set(KIT + "attached", false);
 			WaitFor(() => box.Text == "Interface Kit - Not Attached", "the detach");
+			// The controls are built again with the raised minimum.
+			server.Set(KIT + "attached", true);
+			WaitFor(() => box.Text == "Interface Kit - Serial# 12345", "the second attach");
+			Assert.Equal(299, Field<TrackBar[]>(skin, "sensorMinTrackBars")[3].Value);
 		}
 
 		[Fact]
