@@ -320,7 +320,7 @@ namespace MeldaRel.SharedPhidgets
                     // is set directly.
                     if (ik.Attached)
                     {
-                        ik_Attach(ik, EventArgs.Empty);
+                        AttachInitialize();
                     }
                 }
             }

@@ -377,10 +377,10 @@ namespace MeldaRel.SharedPhidgets
 					ik.OutputChange += ik_OutputChangeHandler;
 					ik.SensorChange += ik_SensorChangeHandler;
 					// If the kit is already attached, no Attach event will come. The controls are
-					// built here by calling the handler directly.
+					// built here directly.
 					if(ik.Attached)
 					{
-						ik_Attach(ik, EventArgs.Empty);
+						AttachInitialize();
 					}
 				}
 				inputsPanel.ResumeLayout(true);

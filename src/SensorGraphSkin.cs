@@ -251,7 +251,7 @@ namespace MeldaRel.SharedPhidgets
                     // A kit that is already attached raises no Attach event for us, so the title
                     // is updated directly.
                     if (ik.Attached) {
-                        ik_Attach(ik, System.EventArgs.Empty);
+                        AttachInitialize();
                     }
                 }
                 // Points from the previous kit are discarded on the next tick.

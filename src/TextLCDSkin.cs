@@ -158,7 +158,7 @@ namespace MeldaRel.SharedPhidgets
 					lcd.TextChange += lcd_TextChangeHandler;
 					// An LCD that is already attached raises no new Attach event.
 					if (lcd.Attached)
-						lcd_Attach(lcd, EventArgs.Empty);
+						AttachExecute();
 				}
 			}
 		}

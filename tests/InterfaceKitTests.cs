@@ -191,8 +191,10 @@ namespace MeldaRel.SharedPhidgets.Tests
 		{
 			PublishKit(true);
 			Connect();
-			CircularTouchSkin skin = Show(new CircularTouchSkin());
+			// An attached kit can be handed to a skin whose window is not made yet.
+			CircularTouchSkin skin = new CircularTouchSkin();
 			skin.InterfaceKit = NewKit();
+			Show(skin);
 			Assert.Equal("Circular Touch - Serial# 12345", Field<GroupBox>(skin, "InterfaceKitGroupBox").Text);
 
 			server.Set(KIT + "sensor/0", 250);
