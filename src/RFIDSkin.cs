@@ -367,13 +367,13 @@ namespace MeldaRel.SharedPhidgets
 					rfid.Detach += rfid_DetachHandler;
 					rfid.Tag += rfid_TagHandler;
 
-					// Manually invoke the Attach event handler in case we
+					// Manually run the attach update in case we
 					// already missed the attach message.
 					if (rfid.Attached)
 					{
 						// Attach may have fired before this skin subscribed, so the UI is brought
 						// up to date by hand.
-						rfid_Attach (rfid, EventArgs.Empty);
+						AttachExecute ();
 					}
 				}
 			}
@@ -409,10 +409,11 @@ namespace MeldaRel.SharedPhidgets
 			lblTimesSeen.Text = "Occurrence:";
 			lblDateSeen.Text = "Last detection:";
 
-			checkBoxUseDelay.Checked = rfid.UseDelayTime;
 			// Setting Value raises ValueChanged, which writes the same delay back to the device. A
-			// device value outside the spin box range makes this assignment throw.
+			// device value outside the spin box range makes this assignment throw. It comes before
+			// the check box, whose handler writes the spin box's delay to the device.
 			numericUpDownDelay.Value = (decimal)rfid.DelayTime;
+			checkBoxUseDelay.Checked = rfid.UseDelayTime;
 
 			// Set last so tag handling starts only once the labels and output states reflect the
 			// device.

@@ -109,10 +109,22 @@ namespace MeldaRel.SharedPhidgets.Tests
 		{
 			PublishReader(true);
 			Connect();
-			RFIDSkin skin = Show(new RFIDSkin());
-			skin.RFID = NewReader();
+			RFID rfid = NewReader();
+			rfid.UseDelayTime = true;
+			rfid.DelayTime = 1.5f;
+			// An attached reader can be handed to a skin whose window is not made yet.
+			RFIDSkin skin = new RFIDSkin();
+			skin.RFID = rfid;
+			Show(skin);
 			GroupBox box = Field<GroupBox>(skin, "rfidGroupBox");
 			Assert.Equal("RFID - Serial# 23456", box.Text);
+			// The skin shows the reader's delay and keeps it.
+			Assert.Equal(1.5f, rfid.DelayTime);
+			Assert.Equal(1.5m, Field<NumericUpDown>(skin, "numericUpDownDelay").Value);
+			Field<CheckBox>(skin, "checkBoxUseDelay").Checked = false;
+			Field<NumericUpDown>(skin, "numericUpDownDelay").Value = 2.5m;
+			Assert.False(skin.RFID.UseDelayTime);
+			Assert.Equal(2.5f, skin.RFID.DelayTime);
 			Assert.True(Field<CheckBox>(skin, "checkBoxOutput3").Checked);
 
 			Label times = Field<Label>(skin, "lblTimesSeen");
@@ -136,11 +148,6 @@ namespace MeldaRel.SharedPhidgets.Tests
 			output1.Checked = true;
 			Call(output1, typeof(Control), "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
 			WaitFor(() => true.Equals(Written(READER + "output/1")), "the output write");
-
-			Field<CheckBox>(skin, "checkBoxUseDelay").Checked = true;
-			Field<NumericUpDown>(skin, "numericUpDownDelay").Value = 2.5m;
-			Assert.True(skin.RFID.UseDelayTime);
-			Assert.Equal(2.5f, skin.RFID.DelayTime);
 
 			server.Set(READER + "attached", false);
 			WaitFor(() => box.Text == "RFID - Not Attached", "the detach");
