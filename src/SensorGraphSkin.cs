@@ -328,8 +328,8 @@ namespace MeldaRel.SharedPhidgets
                 if (this.InterfaceKit.Sensors.Count != 8)
                     return;
                 timeLabel = DateTime.Now; 
-                lock (arrayListA) {
-                    lock (arrayListB) {
+                lock (arrayListA.SyncRoot) {
+                    lock (arrayListB.SyncRoot) {
                         if (SensorNumberA != -1) {
                             // If no change event arrived since the last tick, the current value is
                             // used, so every tick still yields one point and min/max never see an
