@@ -52,6 +52,7 @@ namespace MeldaRel.SharedPhidgets
 		{
 			if (disposing)
 			{
+				this.InterfaceKit = null;
 				if (components != null)
 				{
 					components.Dispose();
