@@ -357,11 +357,12 @@ namespace MeldaRel.SharedPhidgets
                         // readings since the previous tick.
                         arrayListA.Clear();
                         arrayListB.Clear();
-                        //Tell ZedGraph to redraw this panel and its size and scales may need to
-                        // be adjusted to accommodate new data.
+                        // The scales are adjusted to the new data first, then ZedGraph is told
+                        // to redraw this panel.
+                        using (Graphics graphics = this.CreateGraphics())
+                            graphPane.AxisChange(graphics);
                         graphControlPanel.Update();
                         graphControlPanel.Refresh();
-                        graphPane.AxisChange(this.CreateGraphics());
                     }
                 }
             }
