@@ -54,6 +54,8 @@ namespace MeldaRel.SharedPhidgets
             {
                 if (ik != null)
                     ik.Dispose();
+                penCircle.Dispose();
+                penPosition.Dispose();
                 if (components != null)
                 {
                     components.Dispose();
@@ -378,13 +380,13 @@ namespace MeldaRel.SharedPhidgets
                 if (e.State)
                 {
                     labelFingerNear.BackColor = Color.Orange;
-                    penPosition = new Pen(Color.FromArgb(200, Color.Orange), 10);
+                    penPosition.Color = Color.FromArgb(200, Color.Orange);
 
                 }
                 else
                 {
                     labelFingerNear.BackColor = Color.Silver;
-                    penPosition = new Pen(Color.FromArgb(200, Color.Silver), 10);
+                    penPosition.Color = Color.FromArgb(200, Color.Silver);
 
                 }
             }
@@ -393,14 +395,14 @@ namespace MeldaRel.SharedPhidgets
                 if (e.State)
                 {
                     labelFingerTouch.BackColor = Color.Red;
-                    penPosition = new Pen(Color.FromArgb(200, Color.Red), 10);
+                    penPosition.Color = Color.FromArgb(200, Color.Red);
 
                     lastTouch = DateTime.Now;
                 }
                 else
                 {
                     labelFingerTouch.BackColor = Color.Silver;
-                    penPosition = new Pen(Color.FromArgb(200, Color.Silver), 10);
+                    penPosition.Color = Color.FromArgb(200, Color.Silver);
 
                     // If a release arrives with no touch seen first, lastTouch is still
                     // default(DateTime), so the duration runs from year 1.
