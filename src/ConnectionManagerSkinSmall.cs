@@ -45,6 +45,8 @@ namespace MeldaRel.SharedPhidgets
 		{
 			if( disposing )
 			{
+				this.sharedDictionary.Opened -= new System.EventHandler(this.sharedDictionary_Opened);
+				this.sharedDictionary.Closed -= new System.EventHandler(this.sharedDictionary_Closed);
 				if(components != null)
 				{
 					components.Dispose();

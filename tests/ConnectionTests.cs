@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using MeldaRel.Networking;
 using Xunit;
@@ -104,6 +105,11 @@ namespace MeldaRel.SharedPhidgets.Tests
 			AnswerDialog(server.Url, false);
 			button.PerformClick();
 			WaitFor(() => button.Text == "Disconnect", "the connection after the empty address");
+
+			// A disposed skin is no longer called by the connection, which outlives it.
+			skin.Dispose();
+			foreach (string name in new[] { "Opened", "Closed" })
+				Assert.DoesNotContain(skin, Field<EventHandler>(dictionary, name).GetInvocationList().Select(handler => handler.Target));
 		}
 
 		[Fact]
