@@ -72,8 +72,8 @@ namespace MeldaRel.SharedPhidgets
 			}
 			set
 			{
-				// Only OnAttach, OnDetach and OnError check this flag; the dictionary and
-				// subscription handlers raise Attach and Detach directly.
+				// OnAttach, OnDetach and OnError check this flag, and the dictionary and
+				// subscription handlers raise Attach and Detach through them.
 				enabled = value;
 			}
 		}
@@ -215,8 +215,8 @@ namespace MeldaRel.SharedPhidgets
 
 		private void sharedDictionary_Closed(Object sender, EventArgs e) 
 		{
-				// An exception from any handler ends the loop, so the remaining devices get no
-				// Detach event and Clear is skipped; only a message is logged.
+				// OnDetach calls each handler on its own, so one that throws does not end the
+				// loop; any other exception skips Clear, and only a message is logged.
 				try
 				{
 					// send detach events for all known devices
@@ -225,10 +225,7 @@ namespace MeldaRel.SharedPhidgets
 						// raise the Detach event
 						if (null != Detach)
 						{
-							// Detach is raised directly here, not through OnDetach, so it fires
-							// even when Enabled is false and runs on whatever thread raises
-							// Closed, with no Invoke onto an ISynchronizeInvoke target.
-							Detach(this, new PhidgetManagerEventArgs(d));
+							OnDetach(this, new PhidgetManagerEventArgs(d));
 						}
 					}
 					
@@ -281,7 +278,7 @@ namespace MeldaRel.SharedPhidgets
 					// raise the Detach event
 					if (null != Detach)
 					{
-						Detach(this, new PhidgetManagerEventArgs(d));
+						OnDetach(this, new PhidgetManagerEventArgs(d));
 					}
 				}
 			}
@@ -302,9 +299,7 @@ namespace MeldaRel.SharedPhidgets
 						// raise the Attach event
 						if (null != Attach)
 						{
-							// Raised directly rather than through OnAttach, so Enabled is not
-							// checked and handlers run on the subscription's thread.
-							Attach(this, new PhidgetManagerEventArgs(d));
+							OnAttach(this, new PhidgetManagerEventArgs(d));
 						}
 					}
 					else
@@ -317,7 +312,7 @@ namespace MeldaRel.SharedPhidgets
 
 						if (null != Detach)
 						{
-							Detach(this, new PhidgetManagerEventArgs(d));
+							OnDetach(this, new PhidgetManagerEventArgs(d));
 						}
 					}
 				} 
@@ -359,7 +354,7 @@ namespace MeldaRel.SharedPhidgets
 						// raise the Attach event
 						if (null != Attach)
 						{
-							Attach(this, new PhidgetManagerEventArgs(d));
+							OnAttach(this, new PhidgetManagerEventArgs(d));
 						}
 					}
 					else
@@ -372,7 +367,7 @@ namespace MeldaRel.SharedPhidgets
 
 						if (null != Detach)
 						{
-							Detach(this, new PhidgetManagerEventArgs(d));
+							OnDetach(this, new PhidgetManagerEventArgs(d));
 						}
 					}
 				} 		

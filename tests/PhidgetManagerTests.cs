@@ -15,6 +15,7 @@ namespace MeldaRel.SharedPhidgets.Tests
 		{
 			PhidgetManager manager = new PhidgetManager();
 			container.Add(manager);
+			manager.Enabled = true;
 			manager.Attach += delegate(object sender, PhidgetManagerEventArgs e) { lock (events) events.Add("attach " + e.PhidgetDevice.Name + " " + e.PhidgetDevice.SerialNumber); };
 			manager.Detach += delegate(object sender, PhidgetManagerEventArgs e) { lock (events) events.Add("detach " + e.PhidgetDevice.Name + " " + e.PhidgetDevice.SerialNumber); };
 			return manager;
@@ -36,6 +37,13 @@ namespace MeldaRel.SharedPhidgets.Tests
 		{
 			Connect();
 			PhidgetManager manager = NewManager();
+			// A manager that is not enabled tracks the devices but raises nothing.
+			manager.Enabled = false;
+			server.Set(LCD + "attached", true);
+			WaitFor(() => Serials(manager).Length == 1, "the LCD in the list");
+			server.Set(LCD + "attached", false);
+			WaitFor(() => Serials(manager).Length == 0, "the LCD to leave the list");
+			manager.Enabled = true;
 			server.Set(KIT + "version", 1.5f);
 			server.Set(KIT + "attached", true);
 			WaitFor(() => Saw("attach phidgetinterfacekit 12345"), "the attach");
@@ -52,6 +60,7 @@ namespace MeldaRel.SharedPhidgets.Tests
 			server.Remove(READER + "attached");
 			WaitFor(() => Saw("detach phidgetrfid 23456"), "the removal");
 			Assert.Empty(Serials(manager));
+			Assert.DoesNotContain(events, e => e.Contains("phidgettextlcd"));
 		}
 
 		[Fact]
