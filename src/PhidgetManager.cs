@@ -204,7 +204,6 @@ namespace MeldaRel.SharedPhidgets
 			subscription = new Subscription();
 			subscription.BeginInit();
 
-			subscription = new Subscription();
 			subscription.Dictionary = sharedDictionary;
 			subscription.Pattern = "/sharedphidgets/*";
 			subscription.Notified += new SubscriptionEventHandler(subscription_Notified);
