@@ -54,6 +54,22 @@ namespace MeldaRel.SharedPhidgets
 			sharedDictionary.Opened -= new EventHandler(sharedDictionary_Opened);
 			sharedDictionary.Closed -= new EventHandler(sharedDictionary_Closed);
 		}
+
+		/// <summary>
+		/// The shared dictionary and the subscription hold the manager through its handlers, so
+		/// they are removed here as well.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				sharedDictionary.Opened -= new EventHandler(sharedDictionary_Opened);
+				sharedDictionary.Closed -= new EventHandler(sharedDictionary_Closed);
+				if (subscription != null)
+					subscription.Notified -= new SubscriptionEventHandler(subscription_Notified);
+			}
+			base.Dispose(disposing);
+		}
 	
 		#endregion
 
