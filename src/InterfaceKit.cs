@@ -292,23 +292,23 @@ namespace MeldaRel.SharedPhidgets
 
 
         /// <summary>
-        /// Path elements used: [2] kit name, compared with Constants.PHIDGET_IF; [3] device name;
-        /// [4] attribute; [5] index, required for input and sensor entries.
+        /// Path elements used: [2] kit name, compared with Constants.PHIDGET_IF; [3] serial
+        /// number; [4] attribute; [5] index, required for input and sensor entries.
         /// </summary>
         internal override void subscription_Notified(object sender, SubscriptionEventArgs e)
         {
             if (e.Reason == SubscriptionNotification.ValueAdd) {
                 return; //the first notification is never valid.
             }
-			Array arr = Util.getPathElements(e.Path);
-			// Shorter paths are ignored. Input and sensor paths also need element 5, or GetValue
+			string[] arr = Util.getPathElements(e.Path);
+			// Shorter paths are ignored. Input and sensor paths also need element 5, or the index
 			// throws.
 			if (arr.Length < 5) {
 				return;
 			}
-			string iKitName = arr.GetValue(2).ToString();
-			string phidgetDeviceName = arr.GetValue(3).ToString();
-			string componentAttribute = arr.GetValue(4).ToString();
+			string iKitName = arr[2];
+			string serialString = arr[3];
+			string componentAttribute = arr[4];
             // A removed "attached" entry detaches without checking the kit name. Every other
             // removal is ignored.
             if (e.Reason == SubscriptionNotification.Remove) {
@@ -339,13 +339,13 @@ namespace MeldaRel.SharedPhidgets
                     return;
                 if (componentAttribute == "input") {
                     BitStateChangeEventArgs bse = new BitStateChangeEventArgs();
-                    bse.Index = int.Parse(arr.GetValue(5).ToString());
+                    bse.Index = int.Parse(arr[5]);
                     bse.State = (bool)e.Value;
                     OnInputChange(bse);
                 }
                 else if (componentAttribute == "sensor") {
                     IndexSensorChangeEventArgs isce = new IndexSensorChangeEventArgs();
-                    isce.Index = int.Parse(arr.GetValue(5).ToString());
+                    isce.Index = int.Parse(arr[5]);
                     isce.Value = normalizeSensorValue(isce.Index, (int)e.Value);
                     // Raised only once the value has moved by the change trigger since the last
                     // one raised for this sensor.

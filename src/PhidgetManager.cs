@@ -262,7 +262,7 @@ namespace MeldaRel.SharedPhidgets
 			// there's nothing to do if the subscription was canceled.
 
 			char [] delimiters = {'/'};
-			Array pathComponents = e.Path.Split(delimiters);
+			string[] pathComponents = e.Path.Split(delimiters);
 
 			// A path such as "/sharedphidgets/T/42/attached" splits into five parts: "",
 			// "sharedphidgets", "T", "42", "attached". Shorter paths are ignored.
@@ -270,9 +270,9 @@ namespace MeldaRel.SharedPhidgets
 
 			// note: 0 and 1 elements of the path components: "", "sharedphidgets"
 
-			string type = pathComponents.GetValue(2).ToString();
-			string serialString = pathComponents.GetValue(3).ToString();
-			string value = pathComponents.GetValue(4).ToString();
+			string type = pathComponents[2];
+			string serialString = pathComponents[3];
+			string key = pathComponents[4];
 		
 			// A serial that is not a decimal int throws FormatException or OverflowException here,
 			// and the exception leaves this handler.
@@ -283,7 +283,7 @@ namespace MeldaRel.SharedPhidgets
 			{
 				// Only the "attached" key of a device changes the collection; other keys under the
 				// same device are ignored.
-				if(value == "attached") 
+				if(key == "attached") 
 				{
 					PhidgetDevice d = new PhidgetDevice(type, serialNumber);
 
@@ -304,7 +304,7 @@ namespace MeldaRel.SharedPhidgets
 				if(e.Value == null)  // (bug) this workaround handles a Subscription bug
 					return;  
 		
-				if(value == "attached") 
+				if(key == "attached") 
 				{				
 					// The value must be a boxed bool; any other type throws InvalidCastException.
 					if((bool)e.Value) {
@@ -348,19 +348,19 @@ namespace MeldaRel.SharedPhidgets
 			foreach(SharedDictionary.Entry kvpair in sharedDictionary["/sharedphidgets/*"] as IEnumerable) 
 			{
 				char [] delimiters = {'/'};
-				Array pathComponents = kvpair.Path.Split(delimiters);
+				string[] pathComponents = kvpair.Path.Split(delimiters);
 
 				if(pathComponents.Length < 5) return; // should never occur
 
 				// note: 0 and 1 elements of the path components: "", "sharedphidgets"
 
-				string type = pathComponents.GetValue(2).ToString();
-				string serialString = pathComponents.GetValue(3).ToString();
-				string value = pathComponents.GetValue(4).ToString();
+				string type = pathComponents[2];
+				string serialString = pathComponents[3];
+				string key = pathComponents[4];
 				
 				int serialNumber = int.Parse(serialString);
 			
-				if(value == "attached") 
+				if(key == "attached") 
 				{
 					if((bool)kvpair.Value) {
 						// create the new phidget device

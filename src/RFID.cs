@@ -149,12 +149,12 @@ namespace MeldaRel.SharedPhidgets {
 		override internal void subscription_Notified(object sender, SubscriptionEventArgs e) {
 			if (e.Reason == SubscriptionNotification.NotifyExecute) return;
 			string[] elements = Util.getPathElements(e.Path);
-			// The path gives the device name at element 2, the index at element 3 and the property
-			// at element 4. Shorter paths are ignored.
+			// The path gives the device name at element 2, the serial number at element 3 and the
+			// property at element 4. Shorter paths are ignored.
 			if (elements.Length < 5) return;
-			string name = elements.GetValue(2).ToString();
-			string index = elements.GetValue(3).ToString();
-			string property = elements.GetValue(4).ToString();
+			string name = elements[2];
+			string serialString = elements[3];
+			string property = elements[4];
 			// A removed "attached" entry detaches the component whatever the device name is. Any
 			// other removal is ignored.
 			if (e.Reason == SubscriptionNotification.Remove) {
@@ -179,7 +179,7 @@ namespace MeldaRel.SharedPhidgets {
 				if (property == "output") {
 					if (!Attached) return;
 					BitStateChangeEventArgs eventArgs = new BitStateChangeEventArgs();
-					eventArgs.Index = int.Parse(elements.GetValue(5).ToString());
+					eventArgs.Index = int.Parse(elements[5]);
 					eventArgs.State = (bool)e.Value;
 					OnOutputChange(eventArgs);
 					return;

@@ -176,14 +176,14 @@ namespace MeldaRel.SharedPhidgets
         internal override void subscription_Notified(object sender, SubscriptionEventArgs e)
         {
             // decompose the path into various components
-            Array elements = Util.getPathElements(e.Path);
+            string[] elements = Util.getPathElements(e.Path);
             // Paths need at least five elements: index 2 is the device, 3 the device id, 4 the
             // value name.
             if (elements.Length < 5)
                 return;
-            string device = elements.GetValue(2).ToString();
-            string deviceId = elements.GetValue(3).ToString();
-            string valueName = elements.GetValue(4).ToString();
+            string device = elements[2];
+            string deviceId = elements[3];
+            string valueName = elements[4];
 
             // On a Remove notification, only the attached entry matters, and it always leads to
             // OnDetach whatever the device.
