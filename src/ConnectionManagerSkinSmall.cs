@@ -180,7 +180,6 @@ namespace MeldaRel.SharedPhidgets
 		public void Connect(string ip, bool reconnect) {
 			this.buttonToggleConnection.Enabled=false;
 			this.autoReconnect = reconnect;
-			this.buttonToggleConnection.Enabled=false;
 			// Kept so timer retries reuse the address chosen in the dialog.
 			serverAddress = ip;
 			this.sharedDictionaryConnection.setSharedDictionaryAddress(serverAddress);

@@ -227,18 +227,15 @@ namespace MeldaRel.SharedPhidgets
         }
 
         internal int getNumberOfInputs() {
-            int retVal = getSharedDictionaryIntEntry("inputcount");
-            return retVal;
+            return getSharedDictionaryIntEntry("inputcount");
         }
 
         internal int getNumberOfSensors() {
-            int retVal = getSharedDictionaryIntEntry("sensorcount");
-            return retVal;
+            return getSharedDictionaryIntEntry("sensorcount");
         }
 
         internal int getSensorValue(int index) {
-            int retVal = normalizeSensorValue(index, getSharedDictionaryIntEntry("sensor/" + index));
-            return retVal;
+            return normalizeSensorValue(index, getSharedDictionaryIntEntry("sensor/" + index));
         }
 
         /// <summary>
@@ -275,8 +272,7 @@ namespace MeldaRel.SharedPhidgets
         }
 
         internal int getNumberOfOutputs() {
-            int retVal = getSharedDictionaryIntEntry("outputcount");
-            return retVal;
+            return getSharedDictionaryIntEntry("outputcount");
         }
 
         internal bool getOutputState(int index) {
@@ -325,8 +321,8 @@ namespace MeldaRel.SharedPhidgets
                 if (componentAttribute == "attached") {
                     // "attached" and "input" values must be bool and "sensor" values must be int.
                     // Any other type throws InvalidCastException.
-                    bool hasValue = (bool)e.Value;
-                    if (hasValue) {
+                    bool attachVal = (bool)e.Value;
+                    if (attachVal) {
                         OnAttach(new EventArgs());
                     }
                     else {

@@ -342,8 +342,6 @@ namespace MeldaRel.SharedPhidgets
 		private void initPhidgetManager() 
 		{
 			message("init PM: " + this.sharedDictionary.Url);
-			
-			ArrayList phidgets2remove = new ArrayList();
 
 			foreach(SharedDictionary.Entry kvpair in sharedDictionary["/sharedphidgets/*"] as IEnumerable) 
 			{

@@ -127,8 +127,7 @@ namespace MeldaRel.SharedPhidgets {
 		}
 
 		internal int getNumberOfOutputs() {
-			int result = getSharedDictionaryIntEntry("outputcount");
-			return result;
+			return getSharedDictionaryIntEntry("outputcount");
 		}
 
 		internal bool getOutputState(int index) {
@@ -166,8 +165,8 @@ namespace MeldaRel.SharedPhidgets {
 			if ( e.Value == null) return;
 			if (name == Constants.PHIDGET_RFID) {
 				if (property == "attached") {
-					bool e_val = (bool)e.Value;
-					if (e_val) {
+					bool attachVal = (bool)e.Value;
+					if (attachVal) {
 						if (!Attached) { OnAttach(new EventArgs()); }
 					} else {
 						if (Attached) { OnDetach(new EventArgs()); }
@@ -177,7 +176,6 @@ namespace MeldaRel.SharedPhidgets {
 				// first. Output and tag changes are dropped while detached.
 				if (!Attached) return;
 				if (property == "output") {
-					if (!Attached) return;
 					BitStateChangeEventArgs eventArgs = new BitStateChangeEventArgs();
 					eventArgs.Index = int.Parse(elements[5]);
 					eventArgs.State = (bool)e.Value;
@@ -185,12 +183,11 @@ namespace MeldaRel.SharedPhidgets {
 					return;
 				}
 				if (property == "tag") {
-					if (!Attached) return;
 					string tagString = (string)e.Value;
 					// An empty tag value raises no event and leaves the repeat state unchanged.
 					if (tagString == "") return;
 					if (!UseDelayTime) {
-						RFIDTagEventArgs eventArgs = new RFIDTagEventArgs((string)e.Value);
+						RFIDTagEventArgs eventArgs = new RFIDTagEventArgs(tagString);
 						OnTag(eventArgs);
 						return;
 					} else {
