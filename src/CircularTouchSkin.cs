@@ -455,7 +455,7 @@ namespace MeldaRel.SharedPhidgets
 
                 // Maps 0..1000 onto a full turn in radians. Example: 250 gives 90 degrees, about
                 // 1.5708.
-                currentPosition = (float)(((float)value * 360f / 1000f) * 3.14159f / (180f));
+                currentPosition = value * 360f / 1000f * 3.14159f / 180f;
                 label1.Refresh();
                 label1.Invalidate();
                 // The 800 threshold on the 0..1000 scale separates a real step from a jump across
@@ -536,22 +536,22 @@ namespace MeldaRel.SharedPhidgets
             g.DrawEllipse(penCircle, 30, 30, diameter - 60, diameter - 60);
 
 
-            float radio = (diameter - 60) / 2;
-            float px = radio * (float)Math.Sin((double)currentPosition);
-            float py = radio * (float)Math.Cos((double)currentPosition);
+            float radius = (diameter - 60) / 2;
+            float px = radius * (float)Math.Sin(currentPosition);
+            float py = radius * (float)Math.Cos(currentPosition);
 
             // The angle correction in degrees (0..360) becomes radians and rotates the dot's
             // offset from the circle centre.
-            float alpha = (float)(float)numericUpDown.Value * 3.14159f / (180f);
+            float alpha = (float)numericUpDown.Value * 3.14159f / 180f;
 
-            float nx = py * (float)Math.Cos((double)alpha) + px * (float)Math.Sin((double)alpha);
+            float nx = py * (float)Math.Cos(alpha) + px * (float)Math.Sin(alpha);
 
-            float ny = -1 * py * (float)Math.Sin((double)alpha) + px * (float)Math.Cos((double)alpha);
+            float ny = -1 * py * (float)Math.Sin(alpha) + px * (float)Math.Cos(alpha);
 
-            // Adding radio + 30 moves the offset from the centre into label coordinates. The
+            // Adding radius + 30 moves the offset from the centre into label coordinates. The
             // circle's bounding box starts at 30,30, which is why 30 is added.
-            px = ny + radio + 30;
-            py = nx + radio + 30;
+            px = ny + radius + 30;
+            py = nx + radius + 30;
 
             // The swapped names in this call and the two lines above match. The dot is 10 px wide
             // and centred on the computed point, hence the 5 px shift.
