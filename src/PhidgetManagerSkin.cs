@@ -142,18 +142,18 @@ namespace MeldaRel.SharedPhidgets
             this.pmGroupBox.Controls.Add(this.DevicesListView);
 
             //These lines of code just load the icons for the listview
-            Assembly a = Assembly.GetExecutingAssembly();
+            Assembly assembly = Assembly.GetExecutingAssembly();
             // The image list order is load-bearing: red goes in at index 0 (disconnected) and
             // green at index 1 (connected). Every ImageIndex of 0 or 1 in the Attach and Detach
             // handlers relies on this order.
-            System.IO.Stream icon1 = a.GetManifestResourceStream("MeldaRel.SharedPhidgets.IconGreen.gif");
-            System.IO.Stream icon2 = a.GetManifestResourceStream("MeldaRel.SharedPhidgets.IconRed.gif");
-            Bitmap bmp1 = new Bitmap(icon1);
-            Bitmap bmp2 = new Bitmap(icon2);
-            ImageList imready = new ImageList();
-            imready.Images.Add(bmp2);//This is the icon for dissconected
-            imready.Images.Add(bmp1);//icon for conected
-            DevicesListView.SmallImageList = imready;
+            System.IO.Stream iconGreen = assembly.GetManifestResourceStream("MeldaRel.SharedPhidgets.IconGreen.gif");
+            System.IO.Stream iconRed = assembly.GetManifestResourceStream("MeldaRel.SharedPhidgets.IconRed.gif");
+            Bitmap bitmapGreen = new Bitmap(iconGreen);
+            Bitmap bitmapRed = new Bitmap(iconRed);
+            ImageList imageList = new ImageList();
+            imageList.Images.Add(bitmapRed);//This is the icon for dissconected
+            imageList.Images.Add(bitmapGreen);//icon for conected
+            DevicesListView.SmallImageList = imageList;
 
 
             //Create the sortManager

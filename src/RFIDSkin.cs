@@ -141,7 +141,7 @@ namespace MeldaRel.SharedPhidgets
 			this.checkBoxUseDelay.Name = "checkBoxUseDelay";
 			this.checkBoxUseDelay.Size = new System.Drawing.Size(16, 16);
 			this.checkBoxUseDelay.TabIndex = 4;
-			this.checkBoxUseDelay.CheckedChanged += new System.EventHandler(this.checkBox1_CheckedChanged);
+			this.checkBoxUseDelay.CheckedChanged += new System.EventHandler(this.checkBoxUseDelay_CheckedChanged);
 			// 
 			// groupBoxDelay
 			// 
@@ -492,7 +492,7 @@ namespace MeldaRel.SharedPhidgets
 		{
 		}
 
-		private void checkBox1_CheckedChanged(object sender, System.EventArgs e)
+		private void checkBoxUseDelay_CheckedChanged(object sender, System.EventArgs e)
 		{
 			groupBoxDelay.Enabled =checkBoxUseDelay.Checked;
 			rfid.UseDelayTime = checkBoxUseDelay.Checked;
