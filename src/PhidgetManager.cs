@@ -221,7 +221,7 @@ namespace MeldaRel.SharedPhidgets
 			subscription.BeginInit();
 
 			subscription.Dictionary = sharedDictionary;
-			subscription.Pattern = "/sharedphidgets/*";
+			subscription.Pattern = Constants.SHAREDDICTIONARY_ROOT + "*";
 			subscription.Notified += new SubscriptionEventHandler(subscription_Notified);
 
 			subscription.EndInit(); // note this might take a while
@@ -343,7 +343,7 @@ namespace MeldaRel.SharedPhidgets
 		{
 			message("init PM: " + this.sharedDictionary.Url);
 
-			foreach(SharedDictionary.Entry kvpair in sharedDictionary["/sharedphidgets/*"] as IEnumerable) 
+			foreach(SharedDictionary.Entry kvpair in sharedDictionary[Constants.SHAREDDICTIONARY_ROOT + "*"] as IEnumerable) 
 			{
 				char [] delimiters = {'/'};
 				string[] pathComponents = kvpair.Path.Split(delimiters);
