@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Threading;
 using MeldaRel.Networking;
-using MeldaRel.SharedPhidgets;
 
 namespace MeldaRel.SharedPhidgets
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using MeldaRel.Networking;
-using MeldaRel.SharedPhidgets;
 
 namespace MeldaRel.SharedPhidgets
 {

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Globalization;
 using ZedGraph;
 
-using MeldaRel.SharedPhidgets;
 namespace MeldaRel.SharedPhidgets
 {
     /// <summary>
