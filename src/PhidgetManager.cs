@@ -260,8 +260,7 @@ namespace MeldaRel.SharedPhidgets
 				return;
 			// there's nothing to do if the subscription was canceled.
 
-			char [] delimiters = {'/'};
-			string[] pathComponents = e.Path.Split(delimiters);
+			string[] pathComponents = Util.getPathElements(e.Path);
 
 			// A path such as "/sharedphidgets/T/42/attached" splits into five parts: "",
 			// "sharedphidgets", "T", "42", "attached". Shorter paths are ignored.
@@ -344,8 +343,7 @@ namespace MeldaRel.SharedPhidgets
 
 			foreach(SharedDictionary.Entry kvpair in sharedDictionary[Constants.SHAREDDICTIONARY_ROOT + "*"] as IEnumerable) 
 			{
-				char [] delimiters = {'/'};
-				string[] pathComponents = kvpair.Path.Split(delimiters);
+				string[] pathComponents = Util.getPathElements(kvpair.Path);
 
 				if(pathComponents.Length < 5) return; // should never occur
 
